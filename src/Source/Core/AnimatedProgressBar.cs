@@ -110,7 +110,7 @@ namespace ParagonLauncher
             float percent = 0f;
             if (Maximum > Minimum)
             {
-                percent = (float)(currentValue - Minimum) / (Maximum - Minimum);
+                percent = (currentValue - Minimum) / (Maximum - Minimum);
             }
             percent = Math.Max(0f, Math.Min(1f, percent));
 
